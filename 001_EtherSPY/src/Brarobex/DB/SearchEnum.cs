@@ -1,0 +1,12 @@
+namespace Brarobex.DB
+{
+    /// <summary>
+    /// Order in which tree nodes are visited during a walk.
+    /// </summary>
+    public enum SearchEnum
+    {
+        PreOrder,
+        InOrder,
+        PostOrder
+    }
+}
