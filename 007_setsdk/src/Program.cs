@@ -9,10 +9,9 @@ namespace setsdk
         {
             FileInfo fi;
             string currentPathName = Environment.CurrentDirectory;
-            // Takes only the last backslash-separated segment of the working directory, e.g.
-            // "C:\\Tools\\CC8051" gives "CC8051"; the marker search pattern is built from it
-            // before any renaming below.
-            string currentPathOnly = currentPathName.Substring(currentPathName.LastIndexOf('\\') + 1);
+            // Takes only the last segment of the working directory, e.g. "C:\\Tools\\CC8051" gives
+            // "CC8051"; the marker search pattern is built from it before any renaming below.
+            string currentPathOnly = currentPathName.Substring(currentPathName.LastIndexOf(Path.DirectorySeparatorChar) + 1);
             string sdkPattern = currentPathOnly + "*.sdk";
             string logFileName = "E:\\Projects\\Brarobex\\setsdk\\sdk.log";
             // Folder names listed here map to a different variable name; the search pattern above
