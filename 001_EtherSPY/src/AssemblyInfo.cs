@@ -21,3 +21,4 @@ using System.Runtime.CompilerServices;
 //      Revision
 //
 [assembly: AssemblyVersion("1.0.0.0")]
+[assembly: InternalsVisibleTo("Tests")]

@@ -242,11 +242,11 @@ namespace EtherSPY
 			if (index < 0 || index >= _count) return null;
 			int i = 0;
 			byte[] result = new byte[count];
-			foreach (byte[] b in this) {
+			foreach (byte[] b in this.ToArray()) {
 				int j = index;
 				if (index < b.Length) {
 					j = index;
-					for (; i < count; i++) {
+					for (; i < count && j < b.Length; i++) {
 						result[i] = b[j];
 						j++;
 					}
@@ -257,11 +257,11 @@ namespace EtherSPY
 				this.Remove(b);
 				if (j < b.Length) {
 					byte[] v = new byte[b.Length - j];
-					i = 0;
+					int k = 0;
 					while (j < b.Length) {
-						v[i] = b[j];
+						v[k] = b[j];
 						j++;
-						i++;
+						k++;
 					}
 					this.Insert(0, v);
 				}
