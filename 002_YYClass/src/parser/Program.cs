@@ -63,7 +63,7 @@ namespace parser
 				 prim = (SYMBOL)root.kids[2];
 				 getFunction = ((TOKEN)prim).yytext;
 				 if (type == typeof(READWRITE))
-					 setFunction = ((TOKEN)prim).yytext;
+					 setFunction = ((TOKEN)root.kids[3]).yytext;
 			 }
 		 }
 	 }
@@ -462,6 +462,8 @@ namespace parser
 					 break;
 			 }
 		 }
+		 // the rest of the list: struct_declaration struct_declaration_list
+		 if (root.kids.Count > 1) structDeclarationList((SYMBOL)root.kids[1], prefix);
 	 }
 
 	 static void structSpecifier(SYMBOL root, string prefix)
