@@ -75,12 +75,12 @@ namespace Tests
                     Sync(sniffer, 2038, 2, 2, 40);
                     Send(sniffer, 2070, 1, emTypes.EM_DATAFRAME, 2, 0, 0, 2, 0, 7);
                 }
-                for (int i = 0; i < 500 && (list.Items.Count < 4 || list.Items[2].SubItems[7].Text != "1"); i++)
+                for (int i = 0; i < 500 && (list.VirtualListSize < 4 || list.Items[2].SubItems[7].Text != "1"); i++)
                 {
                     System.Windows.Forms.Application.DoEvents();
                     Thread.Sleep(20);
                 }
-                var rows = list.Items.Cast<ListViewItem>().Select(row => row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
+                var rows = Enumerable.Range(0, list.VirtualListSize).Select(i => list.Items[i]).Select(row => row.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(s => s.Text).ToArray()).ToArray();
                 form.Close();
 
                 Assert.Equal(4, rows.Length);

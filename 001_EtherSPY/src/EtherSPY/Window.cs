@@ -33,6 +33,8 @@ namespace EtherSPY
 			list.Dock = DockStyle.Fill;
 			list.View = View.Details;
 			list.FullRowSelect = true;
+			list.VirtualMode = true;
+			list.RetrieveVirtualItem += (sender, e) => e.Item = Row(displayEntries[e.ItemIndex]);
 			foreach (string column in new string[] { "Epoch", "Time", "Addr", "Name", "Seq", "Offset", "Delta (ms)", "Messages" })
 				list.Columns.Add(column, 84);
 			status.Dock = DockStyle.Bottom;
@@ -107,20 +109,23 @@ namespace EtherSPY
 			DataLogger.WriteValue(DateTime.Now, update.Addr, new object[] { update.Type, em.seq, update.Offset, update.Delta });
 		}
 
+		// Rows are made as the list shows them, with their device's name and message count as they
+		// are then.
 		void ShowEntries ()
 		{
-			list.BeginUpdate();
-			for (int i = 0; i < displayEntries.Count; i++) {
-				DeviceUpdate update = displayEntries[i];
-				DeviceInfo device = devices[update.Addr];
-				ListViewItem row = new ListViewItem(new string[] {
-					update.Epoch.count.ToString(), update.TimeStamp.ToString(@"hh\:mm\:ss\.fff"),
-					update.Addr.ToString(), device.Name, update.frame.seq.ToString(), update.Offset.ToString(),
-					update.Delta.ToString(), update.msgFrames.Count.ToString() });
-				row.BackColor = device.Color;
-				if (i < list.Items.Count) list.Items[i] = row; else list.Items.Add(row);
-			}
-			list.EndUpdate();
+			list.VirtualListSize = displayEntries.Count;
+			list.Invalidate();
+		}
+
+		ListViewItem Row (DeviceUpdate update)
+		{
+			DeviceInfo device = devices[update.Addr];
+			ListViewItem row = new ListViewItem(new string[] {
+				update.Epoch.count.ToString(), update.TimeStamp.ToString(@"hh\:mm\:ss\.fff"),
+				update.Addr.ToString(), device.Name, update.frame.seq.ToString(), update.Offset.ToString(),
+				update.Delta.ToString(), update.msgFrames.Count.ToString() });
+			row.BackColor = device.Color;
+			return row;
 		}
 	}
 }
