@@ -30,11 +30,23 @@ namespace Tests
             return form;
         }
 
-        static void Send(Stream port, uint ticks, ushort addr, emTypes type, byte seq, params byte[] payload)
+        static byte[] Record(uint ticks, ushort addr, emTypes type, byte seq, params byte[] payload)
         {
             var record = new List<byte> { (byte)(10 + payload.Length), (byte)ticks, (byte)(ticks >> 8), 0, 0, (byte)'E', (byte)'M', (byte)addr, 0, (byte)type, seq };
             record.AddRange(payload);
-            port.Write(record.ToArray(), 0, record.Count);
+            return record.ToArray();
+        }
+
+        static void Send(Stream port, uint ticks, ushort addr, emTypes type, byte seq, params byte[] payload)
+        {
+            byte[] record = Record(ticks, addr, type, seq, payload);
+            port.Write(record, 0, record.Length);
+        }
+
+        // as MainForm reads a record: without its length byte, the frame after the tick count
+        static Frame Received(emTypes type, params byte[] payload)
+        {
+            return new Frame(Record(0, 1, type, 0, payload).Skip(1).ToArray(), 4);
         }
 
         static void Sync(Stream port, uint ticks, ushort addr, byte seq, byte syncOffset)
@@ -150,10 +162,39 @@ namespace Tests
         }
 
         [Fact]
+        public void EmFramesGiveTheirWholePayload()
+        {
+            var data = new emDataFrame(Received(emTypes.EM_DATAFRAME, 1, 0, 2, 0, 7, 8, 9));
+            Assert.Equal(new byte[] { 1, 0, 2, 0, 7, 8, 9 }, data.data);
+            Assert.Equal(new byte[] { 7, 8, 9 }, data.payload);
+            Assert.Equal(27, new emSyncFrame(Received(emTypes.EM_SYNCFRAME, new byte[27])).data.Length);
+            Assert.Equal(37, new emResolveFrame(Received(emTypes.EM_RESOLVEFRAME, new byte[37])).data.Length);
+        }
+
+        [Fact]
+        public void DataLoggerStartsAFileEachHourAndThrowsWithoutOne()
+        {
+            DataLogging.DataLogger.FilePath = Exe.Temp() + Path.DirectorySeparatorChar;
+            foreach (int hour in new[] { 12, 13, 14 })
+            {
+                DataLogging.DataLogger.WriteSample(new DateTime(2026, 1, 1, hour, hour == 12 ? 30 : 0, 0), 1, "v");
+                Assert.EndsWith("2026-1-" + hour + "_0.csv", DataLogging.DataLogger.FileName);
+            }
+            DataLogging.DataLogger.Flush();
+
+            string file = Path.Combine(Exe.Temp(), "file");
+            File.WriteAllText(file, "");
+            DataLogging.DataLogger.FilePath = file + Path.DirectorySeparatorChar;
+            Assert.Throws<IOException>(() => DataLogging.DataLogger.WriteSample(DateTime.Now, 1, "v"));
+            Assert.True(System.Threading.Tasks.Task.Run(() => DataLogging.DataLogger.Flush()).Wait(5000));
+        }
+
+        [Fact]
         public void SeqComparesAcrossTheWrap()
         {
             var high = new Seq(127, 0);
             Assert.Equal(2, new Seq(5, 0).CompareTo(new Seq(120, 0)));
+            Assert.Equal(-1, new Seq(120, 0).CompareTo(new Seq(5, 0)));
             Assert.True(new Seq(10, 0) > new Seq(5, 0));
             Assert.Equal(1, new Seq(5, 9).CompareTo(new Seq(5, 3)));
             Assert.Equal(-1, new Seq(5, 0).CompareTo(new Seq(10, 0)));
@@ -170,7 +211,7 @@ namespace Tests
             var root = new dbSet(db, "root", null);
             var a = new dbSet(db, "a", root, new dbItem[0]);
             var c = new dbSet(db, "c", a, new dbItem[0]);
-            new dbSet(db, "b", root, new dbItem[0]);
+            var b = new dbSet(db, "b", root, new dbItem[0]);
 
             var pre = new List<string>();
             root.DepthFirst(null, SearchEnum.PreOrder, (o, item, i) => { pre.Add(item.name + i); return o; }, 0);
@@ -180,6 +221,9 @@ namespace Tests
             Assert.Equal(new[] { "c0", "a0", "b1", "root0" }, post);
             Assert.Same(c, db["c"]);
             Assert.Equal(1, db.Id("a"));
+            db[1] = b;
+            Assert.Same(b, db[1]);
+            Assert.Same(c, db[2]);
 
             int rootSeqSeen = -1;
             c.ValueChanged += (sender, e) => rootSeqSeen = root.seq.seq;

@@ -64,7 +64,8 @@ namespace DataLogging
 				while (n < 10000 && File.Exists(fileName + n + ".csv")) n++;
 				if (n >= 10000) {
 					mutex.Post();
-					// When all numbers are taken, no file is opened and wrfile stays null.
+					// When all numbers are taken, no file is opened and wrfile stays null, so
+					// BeginSample throws.
 					return;
 				}
 				fileTime = now;
@@ -91,9 +92,13 @@ namespace DataLogging
 		{
 			mutex.Wait();
 			// A new file starts when none is open or when the hour turns over, meaning the minute
-			// is 0 and the last file was opened at a different minute.
-			if (wrfile == null || (now.Minute == 0 && now.Minute != fileTime.Minute)) {
+			// is 0 and the last file was opened in a different hour.
+			if (wrfile == null || (now.Minute == 0 && now.Hour != fileTime.Hour)) {
 				newFile(now);
+			}
+			if (wrfile == null) {
+				mutex.Post();
+				throw new IOException("no log file open in " + FilePath);
 			}
 			wrfile.Write(Environment.NewLine);
 			wrfile.Write(now.DayOfYear + ", ");

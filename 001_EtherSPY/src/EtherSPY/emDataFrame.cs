@@ -10,7 +10,7 @@ namespace EtherSPY
 
         public byte[] data
         {
-            get { return GetBytes(DataHeaderOffset, HeaderSize - DataHeaderOffset); }
+            get { return GetBytes(DataHeaderOffset, HeaderSize); }
             set { SetBytes(DataHeaderOffset, value); }
         }
 
@@ -27,7 +27,7 @@ namespace EtherSPY
         public byte[] payload
         {
             // Payload starts four bytes in, after fwd and dst.
-            get { return GetBytes(DataHeaderOffset + 4, HeaderSize - DataHeaderOffset - 2); }
+            get { return GetBytes(DataHeaderOffset + 4, HeaderSize - 4); }
             set { SetBytes(DataHeaderOffset + 4, value); }
         }
 

@@ -14,7 +14,7 @@ namespace EtherSPY
 
         public byte[] data
         {
-            get { return GetBytes(ResolveHeaderOffset, HeaderSize - ResolveHeaderOffset); }
+            get { return GetBytes(ResolveHeaderOffset, HeaderSize); }
             set { SetBytes(ResolveHeaderOffset, value); }
         }
         public ushort fwd

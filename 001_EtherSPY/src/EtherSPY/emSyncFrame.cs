@@ -15,7 +15,7 @@ namespace EtherSPY
 
         public byte[] data
         {
-            get { return GetBytes(SyncHeaderOffset, HeaderSize - SyncHeaderOffset); }
+            get { return GetBytes(SyncHeaderOffset, HeaderSize); }
             set { SetBytes(SyncHeaderOffset, value); }
         }
 

@@ -78,10 +78,8 @@ namespace Brarobex.DB {
 				else
 					return ( dbItem ) members[ id ];
 			}
-			// Inserts rather than replaces, which shifts every later member up one position and
-			// breaks the id-to-position match.
 			set {
-				members.Insert( id , value );
+				members[ id ] = value;
 			}
 		}
 		/// <summary>

@@ -51,12 +51,16 @@ namespace Brarobex.SeqCounter {
 
             Seq s = ( Seq ) obj;
             // Treats a low value as newer than a high one after a wrap. For example, 5 versus 120
-            // gives 5+128=133 > 120, so the result is 2.
+            // gives 5+128=133 > 120, so the result is 2, and 120 versus 5 gives -1.
             if ( ( _seq < kSeqLO ) && ( s._seq > kSeqHI ) ) {
                 // the other sequence is close to the top of the range
                 if ( ( _seq + kSeqRange ) > s._seq ) {
                     return 2;
                 }
+            }
+            else if ( ( _seq > kSeqHI ) && ( s._seq < kSeqLO ) ) {
+                // this sequence is close to the top of the range and the other has wrapped
+                return -1;
             }
             else if ( _seq > s._seq ) {
                 return 2;
