@@ -92,16 +92,25 @@ namespace Tests
             DataLogger.WriteBlock(now, 2, new[] { 7, 8 });
             DataLogger.Flush();
             DataLogger.WriteSample(now, 1, "b");
+            string second = DataLogger.FileName;
+            DataLogger.WriteSample(now.AddHours(1), 1, "c");
             DataLogger.Flush();
 
             string first = DataLogger.FilePath + "em2024-45-13_0.csv";
-            Assert.Equal(DataLogger.FilePath + "em2024-45-13_1.csv", DataLogger.FileName);
+            Assert.Equal(DataLogger.FilePath + "em2024-45-13_1.csv", second);
+            Assert.Equal(DataLogger.FilePath + "em2024-45-14_0.csv", DataLogger.FileName);
             Assert.Equal(new[] {
                 "EM log",
                 "Day, Hour, Min, Sec, Millisecond, TotalMs, ID, value",
                 "45, 13, 0, 1, 500, 46801500, 1, a",
                 "45, 13, 0, 1, 500, 46801500, 2, 7, 8, " }, File.ReadAllLines(first));
-            Assert.EndsWith("46801500, 1, b", File.ReadAllText(DataLogger.FileName));
+            Assert.EndsWith("46801500, 1, b", File.ReadAllText(second));
+
+            string file = Path.Combine(Exe.Temp(), "file");
+            File.WriteAllText(file, "");
+            DataLogger.FilePath = file + Path.DirectorySeparatorChar;
+            Assert.Throws<IOException>(() => DataLogger.WriteSample(now, 1, "d"));
+            Assert.True(System.Threading.Tasks.Task.Run(() => DataLogger.Flush()).Wait(5000));
         }
 
         [Fact]

@@ -40,7 +40,7 @@ namespace Brarobex {
                     ++i;
                 }
                 // If suffixes 0 to 9999 all exist, no file is opened and the previous writer has
-                // already been closed, leaving wrfile null.
+                // already been closed, leaving wrfile null, so BeginSample throws.
                 if (i == 10000) {
                     mutex.Post();
                     return;
@@ -64,16 +64,21 @@ namespace Brarobex {
 
         /// <summary>
         /// Holds the mutex on return; the caller must call EndSample once, or other threads block.
+        /// Throws, without the mutex, when no log file can be opened.
         /// </summary>
         public static void BeginSample(DateTime now) {
             mutex.Wait();
             // A new file starts when none is open, or at minute zero when the open file was begun
-            // in a different minute; this gives one file per hour without reopening for every
+            // in a different hour; this gives one file per hour without reopening for every
             // sample in that minute.
-            if (wrfile == null || (now.Minute == 0 && now.Minute != fileTime.Minute)) {
+            if (wrfile == null || (now.Minute == 0 && now.Hour != fileTime.Hour)) {
                 // newFile waits on the mutex again while this thread already holds it; this works
                 // only because a Mutex is reentrant for its owning thread.
                 newFile(now);
+            }
+            if (wrfile == null) {
+                mutex.Post();
+                throw new IOException("no log file open in " + FilePath);
             }
             wrfile.Write(Environment.NewLine);
             wrfile.Write(now.DayOfYear + ", ");

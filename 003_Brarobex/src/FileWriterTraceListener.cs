@@ -42,5 +42,14 @@ namespace Brarobex {
             } catch {
             }
         }
+
+        public override void Flush() {
+            fs.Flush();
+        }
+
+        protected override void Dispose(bool disposing) {
+            if (disposing) fs.Close();
+            base.Dispose(disposing);
+        }
    }
 }
