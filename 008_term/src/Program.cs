@@ -34,14 +34,18 @@ namespace term
 
     static System.IO.StreamReader rdfile = null;
     static System.IO.StreamWriter wrfile = null;
+    static object wrfileLock = new object();
     static void setCapture()
     {
         // Choosing a new capture file always closes the previous one first. Pressing ESC therefore
         // ends capture.
-        if (wrfile != null)
+        lock (wrfileLock)
         {
-            wrfile.Close();
-            wrfile = null;
+            if (wrfile != null)
+            {
+                wrfile.Close();
+                wrfile = null;
+            }
         }
         for (; ;)
         {
@@ -165,20 +169,29 @@ namespace term
                     // toggling prints "1500.000: ".
                     String str = String.Format("{0:0.000}", (dt - timeStarted).TotalMilliseconds);
                     System.Console.Write(str + ": ");
-                    if (wrfile != null) wrfile.Write(str + ": ");
+                    lock (wrfileLock) if (wrfile != null) wrfile.Write(str + ": ");
                 }
                 else
                 {
                     line = ((System.IO.Ports.SerialPort)sender).ReadExisting();
                 }
                 System.Console.Write(line);
-                if (wrfile != null)
+                lock (wrfileLock)
                 {
-                    wrfile.Write(line);
-                    // Flushed on every event so a capture file is complete up to the last received
-                    // data even if the program is killed.
-                    wrfile.Flush();
+                    if (wrfile != null)
+                    {
+                        wrfile.Write(line);
+                        // Flushed on every event so a capture file is complete up to the last received
+                        // data even if the program is killed.
+                        wrfile.Flush();
+                    }
                 }
+            }
+            catch (Exception ex)
+            {
+                // A port that goes away during a read ends only this event; the next key sent
+                // to it fails and starts the teardown.
+                System.Console.WriteLine(ex.Message);
             }
             finally
             {
@@ -189,6 +202,11 @@ namespace term
         static void Main(string[] args)
         {
             System.IO.Ports.SerialPort port = new System.IO.Ports.SerialPort();
+            if (args.Length == 0)
+            {
+                usage();
+                return;
+            }
             try
             {
                 Boolean portFound = false;
@@ -197,7 +215,7 @@ namespace term
                 {
                     var name = names[i];
                     // Port names are compared against the upper-cased argument, so "com3" matches
-                    // "COM3". With no argument, args[0] throws before any port is tried.
+                    // "COM3".
                     if (name == args[0].ToUpper())
                     {
                         portFound = true;
@@ -343,6 +361,8 @@ namespace term
                             }
                             if (!stillPresent)
                                 break;
+                            if (System.Console.KeyAvailable && System.Console.ReadKey(true).Key == ConsoleKey.Escape)
+                                return;
                             System.Threading.Thread.Sleep(10);
                         }
                     }
