@@ -15,15 +15,21 @@ namespace Tests
         public void RunEchoesTheCommandAndTeesItsConsoleIntoTheLog()
         {
             string dir = Exe.Temp();
-            string output = Exe.Run("run.exe", "-dir " + dir + " -log run.log cmd /c \"echo one; echo two; exit 3\"", dir, psi =>
+            Action<ProcessStartInfo> setup = psi =>
             {
                 psi.EnvironmentVariables["PATH"] = Stubs + ":" + psi.EnvironmentVariables["PATH"];
                 psi.EnvironmentVariables["MONO_IOMAP"] = "all";
-            });
+            };
+            string output = Exe.Run("run.exe", "-dir " + dir + " -log run.log cmd /c \"echo one; echo two; exit 3\"", dir, setup);
 
             Assert.Contains("--> one\n--> two\nExitCode: 3\n", output);
+            Assert.Equal(3, Exe.ExitCode);
             string log = File.ReadAllText(Path.Combine(dir, "run.log"));
             Assert.Contains("cmd /c echo one; echo two; exit 3\n--> one\n--> two\nExitCode: 3\n", log);
+
+            // without -dir the log lands in the current folder
+            Exe.Run("run.exe", "-log here.log cmd /c \"echo three\"", dir, setup);
+            Assert.Contains("--> three\n", File.ReadAllText(Path.Combine(dir, "here.log")));
         }
 
         [Fact]
@@ -32,6 +38,7 @@ namespace Tests
             string output = Exe.Run("run.exe", "-x y", Exe.Temp());
 
             Assert.Contains("no valid cmd string\nusage: run args", output);
+            Assert.Equal(1, Exe.ExitCode);
         }
 
         static string SetSdk(params string[] markers)

@@ -9,6 +9,9 @@ namespace Tests
     {
         public static string Dir { get { return AppDomain.CurrentDomain.BaseDirectory; } }
 
+        // the exit code of this thread's last Run
+        [ThreadStatic] public static int ExitCode;
+
         public static string Temp()
         {
             string dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
@@ -33,6 +36,7 @@ namespace Tests
                 var err = p.StandardError.ReadToEndAsync();
                 string output = p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
+                ExitCode = p.ExitCode;
                 return output + err.Result;
             }
         }

@@ -19,8 +19,7 @@ namespace run
             // Echo the child process output.
             if (!String.IsNullOrEmpty(outLine.Data))
             {
-                Console.Write("--> ");
-                Console.WriteLine(outLine.Data);
+                Console.WriteLine("--> " + outLine.Data);
             }
         }
 
@@ -46,7 +45,7 @@ namespace run
                         case "-log":
                             // Uses the working directory set so far, so "-dir" must come before
                             // "-log" to affect the log path.
-                            logfile = p.StartInfo.WorkingDirectory + "\\" + args[i + 1];
+                            logfile = Path.Combine(p.StartInfo.WorkingDirectory, args[i + 1]);
                             i += 2;
                             Console.WriteLine("log file: " + logfile);
                             clog = new ConsoleLogger(logfile);
@@ -94,6 +93,7 @@ namespace run
                 p.WaitForExit();
 
                 Console.WriteLine("ExitCode: " + p.ExitCode);
+                Environment.ExitCode = p.ExitCode;
 
                 p.Close();
 
@@ -107,6 +107,7 @@ namespace run
 
                 Console.WriteLine(exception.Message);
                 Console.WriteLine("usage: run args");
+                Environment.ExitCode = 1;
             }
         }
     }
