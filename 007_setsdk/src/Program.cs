@@ -27,10 +27,10 @@ namespace setsdk
             {
                 var fileList = Directory.GetFiles(currentPathName, sdkPattern, SearchOption.TopDirectoryOnly);
                 // Zero or several matching marker files are both treated as failure and end up at
-                // the single catch message.
+                // the catch with the no-sdk-file message.
                 if (fileList.Length != 1)
                 {
-                    throw new Exception();
+                    throw new Exception("no sdk file found!");
                 }
                 fi = new FileInfo(fileList[0]);
                 Console.WriteLine(currentPathOnly + "=" + currentPathName);
@@ -50,14 +50,14 @@ namespace setsdk
                     StreamWriter writer = new StreamWriter(logFileName, true);
                     writer.Write(DateTime.Now + ": ");
                     writer.Write(currentPathOnly + "=" + fi.Directory);
-                    writer.Write(" - " + fi.Name.Substring(0, fi.Name.IndexOf(".sdk")));
+                    writer.Write(" - " + fi.Name.Substring(0, fi.Name.IndexOf(".sdk", StringComparison.OrdinalIgnoreCase)));
                     writer.WriteLine();
                     writer.Close();
                 }
             }
-            catch
+            catch (Exception e)
             {
-                Console.WriteLine("Oops: no sdk file found!");
+                Console.WriteLine("Oops: " + e.Message);
             };
             Console.Write("Press any key to continue...");
             Console.ReadKey(true);
