@@ -1,6 +1,6 @@
 using Tools;
 
-// The tokens of kDDL's lexer, one class for each factory in Boot.cs. Each gives its name and its
+// The tokens of kDDL's lexer, one class for each factory in tokens.cs. Each gives its name and its
 // symbol number, one each from 16 on.
 
 public class UINT16 : Tools.TOKEN {
