@@ -194,25 +194,23 @@ namespace parser
 				// The remaining attribute output is indented; prefix is a local copy, so callers
 				// are unaffected.
 				prefix = "   ";
-				foreach (string s_ in attributes.Keys)
+				foreach (string attributeName in attributes.Keys)
 				{
-					string valueName_ = s_;
-
-					Type type = attributes[valueName_].GetType();
+					Type type = attributes[attributeName].GetType();
 
 					if (type == typeof(IDENTIFIER))	
-						cout.WriteLine(string.Format("static const char *const {0}_{1}_value = \"{2}\";", valueName, valueName_, attributes[valueName_].yytext));
+						cout.WriteLine(string.Format("static const char *const {0}_{1}_value = \"{2}\";", valueName, attributeName, attributes[attributeName].yytext));
 
 					else if (type == typeof(READONLY) || type == typeof(WRITEONLY) || type == typeof(READWRITE))
-						cout.WriteLine(string.Format("static const byte {0}_{1}_value = {2};", valueName, valueName_, attributes[valueName_].yytext));
+						cout.WriteLine(string.Format("static const byte {0}_{1}_value = {2};", valueName, attributeName, attributes[attributeName].yytext));
 					else if (type == typeof(STRING_LITERAL))
-						cout.WriteLine(string.Format("static const char *const {0}_{1}_value = \"{2}\";", valueName, valueName_, attributes[valueName_].yytext));
+						cout.WriteLine(string.Format("static const char *const {0}_{1}_value = \"{2}\";", valueName, attributeName, attributes[attributeName].yytext));
 					else if (type == typeof(CONSTANT))
-						cout.WriteLine(string.Format("static const {3} {0}_{1}_value = {2};", valueName, valueName_, attributes[valueName_].yytext, valueType));
+						cout.WriteLine(string.Format("static const {3} {0}_{1}_value = {2};", valueName, attributeName, attributes[attributeName].yytext, valueType));
 
-					cout.WriteLine(string.Format("static const struct ddl_attribute {0}_{1}_field =", valueName, valueName_));
+					cout.WriteLine(string.Format("static const struct ddl_attribute {0}_{1}_field =", valueName, attributeName));
 					cout.WriteLine(prefix + "{");
-					switch(valueName_)
+					switch(attributeName)
 					{
 					case "group":
 						cout.WriteLine(prefix + "TYPE_GROUP,");
@@ -255,8 +253,8 @@ namespace parser
 							}
 						break;
 					}
-					cout.WriteLine(prefix + string.Format("\"{0}\",", valueName_));
-					cout.WriteLine(prefix + string.Format("&{0}_{1}_value,", valueName, valueName_));
+					cout.WriteLine(prefix + string.Format("\"{0}\",", attributeName));
+					cout.WriteLine(prefix + string.Format("&{0}_{1}_value,", valueName, attributeName));
 					cout.WriteLine(prefix + "};");
 					cout.WriteLine();
 				}
@@ -266,14 +264,13 @@ namespace parser
 
 				int count = 0;
 				hout.WriteLine(string.Format("extern const word {0};", valueName));
-				foreach (string s_ in attributes.Keys)
+				foreach (string attributeName in attributes.Keys)
 				{
-					string valueName_ = s_;
 					// Attribute field numbers start after the core attributes, so with
 					// kDbCoreAttributeCount at 16 the first attribute of a value becomes 16, the
 					// second 17, and so on.
-					hout.WriteLine(string.Format("#define F_{0}_{1} {2}", valueName.ToUpper(), valueName_.ToUpper(), kDbCoreAttributeCount+count++));
-					cout.WriteLine(prefix + string.Format("&{0}_{1}_field,", valueName, valueName_));
+					hout.WriteLine(string.Format("#define F_{0}_{1} {2}", valueName.ToUpper(), attributeName.ToUpper(), kDbCoreAttributeCount+count++));
+					cout.WriteLine(prefix + string.Format("&{0}_{1}_field,", valueName, attributeName));
 				}
 				cout.WriteLine(prefix + "};");
 				cout.WriteLine();
@@ -281,18 +278,16 @@ namespace parser
 
 				cout.WriteLine(string.Format("const struct {0}Enum", valueName));
 				cout.WriteLine("   {");
-				foreach (string s_ in attributes.Keys)
+				foreach (string attributeName in attributes.Keys)
 				{
-					string valueName_ = s_;
-					cout.WriteLine(string.Format("   byte {0};", valueName_));
+					cout.WriteLine(string.Format("   byte {0};", attributeName));
 				}
 				cout.Write("   }");
 				cout.Write(string.Format(" {0}Enum = ", valueName));
 				cout.Write("{");
 				count = 0;
-				foreach (string s_ in attributes.Keys)
+				foreach (string attributeName in attributes.Keys)
 				{
-					string valueName_ = s_;
 					// These initializers must follow the same key order and start as the F_
 					// defines above, since both count from kDbCoreAttributeCount over the same
 					// dictionary.
@@ -303,10 +298,9 @@ namespace parser
 
 				hout.WriteLine(string.Format("extern const struct {0}Enum", valueName));
 				hout.WriteLine("   {");
-				foreach (string s_ in attributes.Keys)
+				foreach (string attributeName in attributes.Keys)
 				{
-					string valueName_ = s_;
-					hout.WriteLine(string.Format("   byte {0};", valueName_));
+					hout.WriteLine(string.Format("   byte {0};", attributeName));
 				}
 				hout.Write("   }");
 				hout.WriteLine(string.Format(" {0}Enum;", valueName));
@@ -518,8 +512,8 @@ namespace parser
        SYMBOL s2 = (SYMBOL)root.kids[2];
 		 // The typedef name is the first child of the third node. A matching Type_ code is defined
 		 // here so that value definitions using this type can name it in their default case.
-		 cout.WriteLine(string.Format("{0};", ((TOKEN)((SYMBOL)s2).kids[0]).yytext));
-		 cout.WriteLine(string.Format("#define Type_{0} {1}", ((TOKEN)((SYMBOL)s2).kids[0]).yytext, typedefCount++));
+		 cout.WriteLine(string.Format("{0};", ((TOKEN)s2.kids[0]).yytext));
+		 cout.WriteLine(string.Format("#define Type_{0} {1}", ((TOKEN)s2.kids[0]).yytext, typedefCount++));
        cout.WriteLine();
 	 }
 
