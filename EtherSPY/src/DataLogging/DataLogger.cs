@@ -143,7 +143,7 @@ namespace DataLogging
 		{
 			BeginSample(now, channel);
 			foreach (object item in A) {
-				WriteValue((object) item.ToString());
+				WriteValue(item.ToString());
 			}
 			EndSample();
 		}

@@ -88,7 +88,7 @@ namespace EtherSPY
 			if (frame.type == emTypes.EM_SYNCFRAME) {
 				// Only sync frames carry an expected offset, so only they get a timing error: for
 				// an Offset of 40 and a syncOffset of 36, delta is 4.
-				delta = (int) this.Offset - ((emSyncFrame)frame).syncOffset;
+				delta = this.Offset - ((emSyncFrame)frame).syncOffset;
 			} else {
 				delta = 0;
 			}
@@ -365,7 +365,7 @@ namespace EtherSPY
 
 		public void Byte(int index, byte value)
 		{
-			frame[index] = (byte) value;
+			frame[index] = value;
 		}
 
 		public byte[] GetBytes(int offset, int n)
@@ -424,7 +424,7 @@ namespace EtherSPY
 			// The first two bytes of every new link frame carry the protocol id, written
 			// little-endian.
 			Wyde(LinkHeaderOffset, EM_PROTOCOL);
-			AddLinkFrame((LinkFrame) this);
+			AddLinkFrame(this);
 		}
 
 		public LinkFrame(byte[] data)

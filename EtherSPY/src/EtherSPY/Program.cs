@@ -13,9 +13,7 @@ namespace EtherSPY {
             Application.StartTrace();
             Application.SettingsTable.Add("useConsole", "true");
             Application.SettingsTable.Add("hideConsole", "true");
-            System.Guid lid = System.Guid.NewGuid();
-
-            System.Console.WriteLine(lid);
+            System.Console.WriteLine(System.Guid.NewGuid());
 
             Application.StartForm(typeof(EtherSPY.MainForm));
         }

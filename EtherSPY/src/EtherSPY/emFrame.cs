@@ -35,7 +35,7 @@ namespace EtherSPY
 
         public byte seq
         {
-            get { return (byte)Byte(FrameHeaderOffset + 3); }
+            get { return Byte(FrameHeaderOffset + 3); }
             set { Byte(FrameHeaderOffset + 3, value); }
         }
 

@@ -37,8 +37,7 @@ namespace EtherSPY
             {
                 // Name occupies bytes 5 to 36 past the resolve header, so shorter frames cannot
                 // supply it.
-                byte[] sA = GetBytes(ResolveHeaderOffset + 5, 32);
-                string s = Encoding.ASCII.GetString(sA); 
+                string s = Encoding.ASCII.GetString(GetBytes(ResolveHeaderOffset + 5, 32));
                 // Only NUL padding is stripped from both ends; other whitespace is kept.
                 return s.Trim(new char[] { '\0' });
             }

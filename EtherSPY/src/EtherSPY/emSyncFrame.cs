@@ -19,15 +19,15 @@ namespace EtherSPY
             set { SetBytes(SyncHeaderOffset, value); }
         }
 
-        public byte syncOffset { get { return (byte)Byte(SyncHeaderOffset); } }
-        public byte statusBits { get { return (byte)Byte(SyncHeaderOffset + 1); } }
+        public byte syncOffset { get { return Byte(SyncHeaderOffset); } }
+        public byte statusBits { get { return Byte(SyncHeaderOffset + 1); } }
 
         public emNeighborTable neighborTable { get { return new emNeighborTable(this, SyncHeaderOffset + 2); } }
 
         /// <summary>
         /// Count follows the fixed table: 2 + 8*3 = 26 bytes past the sync header.
         /// </summary>
-        public byte seenFrameCount { get { return (byte)Byte(SyncHeaderOffset + 2 + (kNeighborTableSize * 3)); } }
+        public byte seenFrameCount { get { return Byte(SyncHeaderOffset + 2 + (kNeighborTableSize * 3)); } }
 
         public emSyncFrame(byte[] data)
             : base(data)
