@@ -27,7 +27,6 @@ namespace run
         [STAThread]
         static void Main(string[] args)
         {
-            ConsoleLogger clog;
             String logfile = "run.log";
             Process p = new Process();
 
@@ -48,7 +47,7 @@ namespace run
                             logfile = Path.Combine(p.StartInfo.WorkingDirectory, args[i + 1]);
                             i += 2;
                             Console.WriteLine("log file: " + logfile);
-                            clog = new ConsoleLogger(logfile);
+                            new ConsoleLogger(logfile);
                             break;
                         case "-dir":
                             Console.WriteLine(args[i + 1]);

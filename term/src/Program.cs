@@ -86,8 +86,7 @@ namespace term
                     }
                 }
                 wrfile = new System.IO.StreamWriter(str);
-                var fileToCopy  = new System.IO.FileInfo(str);
-                System.Console.Write(fileToCopy.FullName + " opened\n");
+                System.Console.Write(new System.IO.FileInfo(str).FullName + " opened\n");
             }
             catch (Exception e)
             {
@@ -135,8 +134,7 @@ namespace term
                     break;
                 }
                 rdfile = new System.IO.StreamReader(str);
-                var fileToCopy = new System.IO.FileInfo(str);
-                System.Console.Write(fileToCopy.FullName + " opened\n");
+                System.Console.Write(new System.IO.FileInfo(str).FullName + " opened\n");
             }
             catch (Exception e)
             {
@@ -291,9 +289,7 @@ namespace term
                                                  " @ " + port.BaudRate       +
                                                  " baud");
                         port.Open();
-                        System.IO.Ports.SerialDataReceivedEventHandler DataReadyEventHandler =
-                            new System.IO.Ports.SerialDataReceivedEventHandler(dataReady);
-                        port.DataReceived += DataReadyEventHandler;
+                        port.DataReceived += new System.IO.Ports.SerialDataReceivedEventHandler(dataReady);
                         for (; ; )
                         {
                             ConsoleKeyInfo key = System.Console.ReadKey(true);
